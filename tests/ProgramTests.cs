@@ -16,6 +16,7 @@ namespace plasticdatabasegrowth.Tests
             StringWriter output = new StringWriter();
             Console.SetOut(output);
             Assembly.Load("plasticdatabasegrowth").EntryPoint.Invoke(null, new object[] { args });
+            File.Delete(revsFile);
             return output.ToString().Split('\n');
         }
 
