@@ -7,12 +7,16 @@ namespace plasticdatabasegrowth.Tests
 {
     public class ProgramTests
     {
+        static ProgramTests()
+        {
+            Environment.SetEnvironmentVariable("PATH", Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../stubs")) + ":" + Environment.GetEnvironmentVariable("PATH"));
+        }
+
         static string[] Run(string revs, params string[] args)
         {
             string revsFile = Path.GetTempFileName();
             File.WriteAllText(revsFile, revs);
             Environment.SetEnvironmentVariable("CM_REVS", revsFile);
-            Environment.SetEnvironmentVariable("PATH", Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../stubs")) + ":" + Environment.GetEnvironmentVariable("PATH"));
             StringWriter output = new StringWriter();
             Console.SetOut(output);
             Assembly.Load("plasticdatabasegrowth").EntryPoint.Invoke(null, new object[] { args });
